@@ -1,0 +1,7 @@
+namespace WPF.Controls.Helpers
+{
+    public interface IDragMoveTarget
+    {
+        void OnDragMove();
+    }
+}

@@ -1,0 +1,15 @@
+using Norlenex.Symbols.ViewModels;
+using System.Windows.Controls;
+
+namespace Norlenex.Symbols
+{
+    public partial class BarCodeView : UserControl
+    {
+        public BarCodeView(BarCodeViewModel barCodeViewModel)
+        {
+            // Set before the XAML loads, so the Content binding resolves immediately.
+            this.DataContext = barCodeViewModel;
+            InitializeComponent();
+        }
+    }
+}
