@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Media;
 using Utils;
+using WPF.Controls.Helpers;
 
 namespace WPF.Controls
 {
