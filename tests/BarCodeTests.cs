@@ -85,7 +85,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Code39ExtendedHoldsWhatCode39Cannot()
+        public void ExtendedCode39AndAFullItemNumberAreValid()
         {
             Assert.True(new ZXingEncoder { CodeSystem = BarCodeSystem.Code39Extended, Text = "abc" }.IsValid());
             Assert.True(new RSS14Encoder { Text = "00012345678905" }.IsValid());

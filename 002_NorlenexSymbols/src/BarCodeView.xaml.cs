@@ -7,7 +7,7 @@ namespace Norlenex.Symbols
     {
         public BarCodeView(BarCodeViewModel barCodeViewModel)
         {
-            // Set before the XAML loads, so the Content binding resolves immediately.
+            // Set before the XAML loads, so the bindings resolve immediately.
             this.DataContext = barCodeViewModel;
             InitializeComponent();
         }

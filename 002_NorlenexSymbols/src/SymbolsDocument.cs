@@ -12,9 +12,12 @@ namespace Norlenex.Symbols
 
         }
 
+        /// <summary>
+        /// Adds the text to the document in a paragraph of its own.
+        /// </summary>
         public void AddText(string text)
         {
-
+            this.Blocks.Add(new Paragraph(new Run(text)));
         }
 
         public void RfreshSymbolsLayout()

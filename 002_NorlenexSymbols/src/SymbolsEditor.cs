@@ -385,7 +385,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
 
             var imageSize = GetImageSize();
 
-            if (symbol.SymbolType == SymbolType.String)
+            if (symbol.SymbolType == SymbolType.Text)
             {
                 if (Show690Line)
                 {
@@ -627,7 +627,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                         var container = inline as InlineUIContainer;
                         var symbol = container.Tag as Symbol;
                         sbData.Append(symbol.GetText());
-                        if (symbol.SymbolType == SymbolType.String)
+                        if (symbol.SymbolType == SymbolType.Text)
                         {
                             sbFormat.Append(symbol.Data);
                         }
@@ -811,7 +811,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                     {
                         break;
                     }
-                    newTextPointer = textPointer;
+                    textPointer = newTextPointer;
 
                 }
             }

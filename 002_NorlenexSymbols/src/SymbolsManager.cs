@@ -8,8 +8,6 @@ using Utils;
 using Norlenex.Symbols.ViewModels;
 using System.Drawing;
 using Norlenex.BarCodes;
-using TubeMarking.Models.Help;
-using TubeMarking.Models.Setting;
 using System.IO;
 
 namespace Norlenex.Symbols
@@ -347,9 +345,9 @@ namespace Norlenex.Symbols
         private static BarCode GetBarCode(string[] args)
         {
             // args holds the type name, code system, text position and data pieces, in that order.
-            BarCodeSystem barCodeSystem = BarCodeSystem.EAN13;
+            BarCodeSystem barCodeSystem = BarCodeSystem.EAN_13;
             Enum.TryParse(args[1], out barCodeSystem);
-            TextPosition textPosition = TextPosition.BelowAlignCenter;
+            TextPosition textPosition = TextPosition.Bottom;
             Enum.TryParse(args[2], out textPosition);
             BarCode barCode = new BarCode
             {
@@ -358,7 +356,7 @@ namespace Norlenex.Symbols
             };
             string data = string.Empty;
             // The data is rejoined with '-' because splitting the tag body broke it at every
-            // hyphen, e.g. "BarCode-EAN13-BelowAlignCenter-12-34" gives data "12-34".
+            // hyphen, e.g. "BarCode-EAN_13-Bottom-12-34" gives data "12-34".
             for (int i = 3; i < args.Length; i++)
             {
                 data += args[i];
@@ -371,12 +369,24 @@ namespace Norlenex.Symbols
             return barCode;
         }
 
+        /// <summary>
+        /// The symbols as printed on the page: the serial number becomes a Text symbol holding its
+        /// value on that page.
+        /// </summary>
         public static List<Symbol> GetDisplaySymbols(string text, int pageIndex)
         {
-            var symbols = SymbolsManager.GetSymbols(text);
+            var symbols = SymbolsManager.GetSymbolsWithSerialNumber(text);
             List<Symbol> displaySymbols = new List<Symbol>();
             foreach (var symbol in symbols)
             {
+                if (symbol.SymbolType == SymbolType.SerialNumber)
+                {
+                    displaySymbols.Add(new Symbol { SymbolType = SymbolType.Text, Data = symbol.GetText(pageIndex) });
+                }
+                else
+                {
+                    displaySymbols.Add(symbol);
+                }
             }
             return displaySymbols;
         }

@@ -239,7 +239,7 @@ namespace Norlenex.Symbols.ViewModels
                 try
                 {
                     bool[] matrix = BarCodeEncoder.Encode();
-                    PathGeometry group = new BitMatrixToPathGeometryConverter().ToPathGeometry(matrix);
+                    PathGeometry group = new BitMatrixToPathGeometryConverter().ToPathGeometry(matrix, BarCodeEncoder.GetLength());
 
                     return group;
                 }
@@ -250,9 +250,18 @@ namespace Norlenex.Symbols.ViewModels
             }
         }
 
+        /// <summary>
+        /// The barcode drawn at that height, as wide as GetLength and with the text at FontSize.
+        /// </summary>
         public ImageSource GetImageSource(double height)
         {
-            return null;
+            var barCodeView = new BarCodeView(this)
+            {
+                FontSize = FontSize,
+                Height = height,
+                Width = GetLength()
+            };
+            return Utils.ImageUtil.GetBitmapImage(barCodeView);
         }
 
         double _fontSize = 6;

@@ -1,31 +1,31 @@
-  using System.Windows;
-  using Utils.MVVM;
-
-  namespace Norlenex.Symbols.ViewModels
-  {
+namespace Norlenex.Symbols.ViewModels
+{
     public class StringSymbolViewModel : SymbolViewModel
     {
-      private string _content;
 
-      public StringSymbolViewModel(Symbol symbol)
-        : base(symbol)
-      {
-        // Content starts as the symbol's Data. Later edits to Content are not written back to
-        // Model.
-        _content = symbol.Data;
-      }
-
-      public string Content
-      {
-        get { return _content; }
-        set
+        public StringSymbolViewModel(Symbol symbol) : base(symbol)
         {
-          if (_content != value)
-          {
-            _content = value;
-            OnPropertyChanged(() => Content);
-          }
         }
-      }
+
+        /// <summary>
+        /// Reads and writes the model's Data directly. A notification is raised only on an actual
+        /// change.
+        /// </summary>
+        public string Content
+        {
+            get
+            {
+                return Model.Data;
+            }
+            set
+            {
+                if (Model.Data != value)
+                {
+                    Model.Data = value;
+                    OnPropertyChanged(() => Content);
+                }
+            }
+        }
+
     }
-  }
+}

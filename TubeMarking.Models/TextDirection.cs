@@ -1,0 +1,12 @@
+namespace TubeMarking.Models
+{
+    /// <summary>
+    /// How the text of a label runs.
+    /// </summary>
+    public enum TextDirection
+    {
+        Horizontal,
+        Vertical,
+        TopToBottom
+    }
+}
