@@ -9,8 +9,8 @@ namespace Utils
     {
         /// <summary>
         /// Formats the text elements of the text and wraps them into rows no wider than width,
-        /// counting characterSpacing between pieces. A line break ends a row, so an empty line
-        /// gives an empty row. A piece wider than width stands alone on its row.
+        /// counting characterSpacing between pieces. A line break ends a row; a blank line or a
+        /// trailing line break gives no row. A piece wider than width stands alone on its row.
         /// </summary>
         public static List<List<FormattedText>> GetRows(double width, string text, FontFamily fontFamily, double fontSize, double characterSpacing, Brush foreground, FontStyle fontStyle, FontWeight fontWeight, FontStretch fontStretch, TextFormattingMode formattingMode)
         {
@@ -43,6 +43,7 @@ namespace Utils
                 rowWidth += (row.Count > 0 ? characterSpacing : 0) + pieceWidth;
                 row.Add(formattedText);
             }
+            rows.RemoveAll(r => r.Count == 0);
             return rows;
         }
 

@@ -180,6 +180,11 @@ namespace Tests
             Assert.Equal("", viewModel.End);
             viewModel.Start = "007";
             Assert.Equal("7", viewModel.DisplayStart);
+
+            // A serial number of two parts keeps the default range, as Symbol does.
+            SerialNumberViewModel twoParts = new SerialNumberViewModel(new Symbol { SymbolType = SymbolType.SerialNumber, Data = "1=20" });
+            Assert.Equal("0-999", twoParts.Format);
+            Assert.Equal("20", twoParts.DisplayEnd);
         }
     }
 }

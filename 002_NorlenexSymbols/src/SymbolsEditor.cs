@@ -428,10 +428,10 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 };
                 textBlock.TextDecorations.Add(TextDecorations.Underline);
                 var inline = new InlineUIContainer(textBlock, textPointer);
-                // Data must split into at least three parts, start=end=format, or indexing throws.
-                // The tooltip shows them as start|end|format.
+                // Data splits into start=end or start=end=format. The tooltip shows the parts it
+                // holds as start|end|format.
                 var numbers = symbol.Data.Split('=');
-                inline.ToolTip = $"{numbers[0]}|{numbers[1]}|{numbers[2]}";
+                inline.ToolTip = string.Join("|", numbers, 0, Math.Min(numbers.Length, 3));
                 inline.Tag = symbol;
                 textPointer = inline.ContentEnd;
             }

@@ -10,8 +10,8 @@ namespace WPF.Windows
     public partial class CustomMessageBox : Window
     {
         /// <summary>
-        /// One cached box per key; entries are never removed, so a cached box lives for the rest of
-        /// the application.
+        /// One cached box per key; a box that is only hidden stays cached, and a closed one is
+        /// removed, so that the next call with its key opens a new box.
         /// </summary>
         private static Dictionary<string, CustomMessageBox> _singleMessageBoxCahced = new Dictionary<string, CustomMessageBox>();
         /// <summary>
@@ -98,6 +98,7 @@ namespace WPF.Windows
             var messagebox = new CustomMessageBox(msg, Utils.ResourceUtil.GetString("MessageBox.Caption"), MessageBoxButton.OK);
             messagebox.IsSingle = true;
             _singleMessageBoxCahced[key] = messagebox;
+            messagebox.Closed += (sender, e) => _singleMessageBoxCahced.Remove(key);
             messagebox.Show();
         }
 

@@ -7,12 +7,13 @@ namespace Norlenex.Symbols.ViewModels
     {
         /// <summary>
         /// Data is split as start=end=format. For example, "1=20=000-999" gives Format 000-999,
-        /// Start 1 and End 20. Format is assigned first because its setter clears Start and End.
+        /// Start 1 and End 20; without the format part, as in "1=20", Format stays 0-999. Format is
+        /// assigned first because its setter clears Start and End.
         /// </summary>
         public SerialNumberViewModel(Symbol serialNumber)
         {
             var temp = serialNumber.Data.Split('=');
-            Format = temp[2];
+            Format = temp.Length >= 3 ? temp[2] : "0-999";
             Start = temp[0];
             End = temp[1];
         }
