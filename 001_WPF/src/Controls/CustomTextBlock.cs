@@ -478,6 +478,8 @@ namespace WPF.Controls
                         var mode = TextOptions.GetTextFormattingMode(this);
                         var text = this.Text;
                         var rows = TextUtil.GetRows(width, text, FontFamily, FontSize, ActualCharacterSpacing, Foreground, FontStyle, FontWeight, FontStretch, mode);
+                        // Empty rows are dropped before the sums, as in MeasureOverride.
+                        rows = rows.Where(t => t.Count > 0).ToList();
                         double height = rows.Sum(r => r.First().Height) + (rows.Count - 1) * this.LineSpacing + Padding.Top + Padding.Bottom;
                         if (height < MinAutoHeight)
                         {
@@ -501,7 +503,7 @@ namespace WPF.Controls
             foreach (var row in texts)
             {
                 // n segments have n - 1 gaps. Widths 10, 10, 10 with spacing 2 give 34.
-                var rowWidth = row.Sum(t => t.GetActualWidth()) + (row.Count - 1) * this.CharacterSpacing;
+                var rowWidth = row.Sum(t => t.GetActualWidth()) + (row.Count - 1) * this.ActualCharacterSpacing;
                 if (rowWidth > max)
                 {
                     max = rowWidth;
@@ -558,10 +560,10 @@ namespace WPF.Controls
                 double startX = 0;
                 double endX = 0;
                 double left = startX;
-                // A row with no segments stops drawing of all rows after it.
+                // A row with no segments is skipped and takes no height, as in MeasureOverride.
                 if (row.FirstOrDefault() == null)
                 {
-                    break;
+                    continue;
                 }
 
                 var lineY = row.First().Baseline - typeface.UnderlinePosition * FontSize;

@@ -19,9 +19,15 @@ namespace WPF.Controls
         
 
         private ViewBoxDragMoveHelper _viewBoxDragMoveHelper;
+        /// <summary>
+        /// The parent whose SizeChanged is handled, kept so the handler can be removed after the
+        /// box has left it.
+        /// </summary>
+        private FrameworkElement _parent;
         public CustomViewBox()
         {
             this.Loaded += CustomViewBox_Loaded;
+            this.Unloaded += CustomViewBox_Unloaded;
             _viewBoxDragMoveHelper = new ViewBoxDragMoveHelper(this);
         }
 
@@ -56,11 +62,22 @@ namespace WPF.Controls
             // Unsubscribing first keeps a repeated Loaded from attaching the handler twice.
             parent.SizeChanged -= Parent_SizeChanged;
             parent.SizeChanged += Parent_SizeChanged;
+            this._parent = parent;
 
             MoveToParentCenter(); 
             this.DataContextChanged -= CustomViewBox_DataContextChanged;
             this.DataContextChanged += CustomViewBox_DataContextChanged;
 
+        }
+
+        /// <summary>
+        /// Removed from its parent, the box stops following it, so the old parent neither keeps it
+        /// alive nor centres it; Loaded attaches both handlers again.
+        /// </summary>
+        void CustomViewBox_Unloaded(object sender, RoutedEventArgs e)
+        {
+            this._parent.SizeChanged -= Parent_SizeChanged;
+            this.DataContextChanged -= CustomViewBox_DataContextChanged;
         }
 
         private void Parent_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -203,7 +220,7 @@ namespace WPF.Controls
                 Point p = e.GetPosition(this);//鼠标在VIEWBOX的控件坐标
                 Point p2 = e.GetPosition(this.Parent as IInputElement);
                 // Finds the step at or just below the current Scale; a Scale below every step
-                // leaves index -1, and one above every step leaves the second-to-last index.
+                // leaves index -1, and one above every step leaves the last index.
                 int index = 0;
                 for (int i = 0; i < _scales.Count; i++)
                 {
@@ -219,7 +236,7 @@ namespace WPF.Controls
                     }
                     else
                     {
-                        index = i - 1;
+                        index = i;
                         continue;
                     }
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
@@ -48,9 +49,10 @@ namespace WPF.Controls.Helpers
             new PropertyMetadata(false));
         /// <summary>
         /// Keyed by element so turning IsDragMoveEnabled off can find and dispose the helper it
-        /// created.
+        /// created. The keys are weak, so an element that is dropped with drag-move still on is
+        /// collected together with its helper.
         /// </summary>
-        private static Dictionary<object, DragMoveHelper> _cache = new Dictionary<object, DragMoveHelper>();
+        private static ConditionalWeakTable<object, DragMoveHelper> _cache = new ConditionalWeakTable<object, DragMoveHelper>();
         public DragMoveHelper(FrameworkElement element)
         {
             this.Element = element;
@@ -88,13 +90,14 @@ namespace WPF.Controls.Helpers
                 // Setting true twice without false in between overwrites the entry, leaving the
                 // earlier helper still subscribed.
                 DragMoveHelper helper = new DragMoveHelper(uiElement);
-                _cache[uiElement] = helper;
+                _cache.Remove(uiElement);
+                _cache.Add(uiElement, helper);
             }
             else
             {
-                if (_cache.ContainsKey(uiElement))
+                DragMoveHelper helper;
+                if (_cache.TryGetValue(uiElement, out helper))
                 {
-                    DragMoveHelper helper =  _cache[uiElement] ; 
                     helper.Dispose(); 
                     _cache.Remove(uiElement);
                 }
