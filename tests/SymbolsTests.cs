@@ -47,6 +47,10 @@ namespace Tests
                 Assert.Equal("1.8", page("1.5=9.9=0.0-99.0", 3));
                 Assert.Equal("0.27", page("0.25=0.99=0.00-99.00", 2));
                 Assert.Equal("C", page("A=Z=A-Z", 2));
+
+                // The start is entered with a dot whatever the locale.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal("1.8", page("1.5=9.9=0.0-99.0", 3));
             }
             finally
             {
@@ -75,6 +79,8 @@ namespace Tests
             Assert.Equal(BarCodeSystem.EAN_13, parsed.CodeSystem);
             Assert.Equal(TextPosition.Top, parsed.TextPosition);
             Assert.Equal(barCode.GetText(), parsed.GetText());
+            // A tag with no text position keeps the default position and has no data.
+            Assert.Equal("[/norlenex|f|16-12-1-]", SymbolsManager.GetSymbols("[/norlenex|f|16-12]").Single().GetText());
         }
 
         [Theory]
@@ -82,6 +88,7 @@ namespace Tests
         [InlineData("a[/norlenex|f|Nothing-05][/norlenex|f|3-05]")]
         [InlineData("a[/norlenex|f|3][/norlenex|f|3-05]")]
         [InlineData("a[/norlenex|f|3-05")]
+        [InlineData("a[/norlenex|f|Emoji-05][/norlenex|f|3-05]")]
         public void TheFirstBadTagEndsTagParsing(string text)
         {
             List<Symbol> symbols = SymbolsManager.GetSymbols(text);
@@ -126,8 +133,8 @@ namespace Tests
             List<Symbol> digital = SymbolsManager.GetSymbols(SymbolType.Digital).ToList();
             List<Symbol> emojis = SymbolsManager.GetSymbols(SymbolType.Emoji).ToList();
 
-            Assert.Equal(102, digital.Count);
-            Assert.Equal(new[] { "01", "09", "99", "100", "102" }, new[] { 0, 8, 98, 99, 101 }.Select(i => digital[i].Data));
+            Assert.Equal(103, digital.Count);
+            Assert.Equal(new[] { "01", "09", "99", "100", "103" }, new[] { 0, 8, 98, 99, 102 }.Select(i => digital[i].Data));
             Assert.All(digital, s => Assert.Equal(SymbolType.Digital, s.SymbolType));
             Assert.Empty(SymbolsManager.GetSymbols(SymbolType.Image));
             Assert.Equal("\U0001F600", emojis[0].Data);

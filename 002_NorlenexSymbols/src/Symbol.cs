@@ -1,4 +1,5 @@
   using System;
+  using System.Globalization;
 
   namespace Norlenex.Symbols
   {
@@ -30,7 +31,9 @@
             string start = datas[0];
 
             double num;
-            if (double.TryParse(start, out num))
+            // The start is read with the invariant culture, as the serial-number box checks it, so
+            // "1.5" is one and a half on every system.
+            if (double.TryParse(start, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
             {
               // If Data holds no third '=' part, the range defaults to "0-999". Its lower bound
               // sets the zero-padding width.
@@ -40,17 +43,17 @@
               {
                 // Decimal ranges step by one unit of their last digit per page, e.g. start 1.5 on
                 // page 3 gives "1.8".
-                return string.Format("{0:F1}", num + (pageIndex.Value * 0.1));
+                return string.Format(CultureInfo.InvariantCulture, "{0:F1}", num + (pageIndex.Value * 0.1));
               }
               else if (range == "0.00-99.00")
               {
-                return string.Format("{0:F2}", num + (pageIndex.Value * 0.01));
+                return string.Format(CultureInfo.InvariantCulture, "{0:F2}", num + (pageIndex.Value * 0.01));
               }
               else
               {
                 // Integer ranges are left-padded to the width of the lower bound, e.g. range
                 // "000-999", start 7, page 5 gives "012".
-                string text = (num + pageIndex.Value).ToString();
+                string text = (num + pageIndex.Value).ToString(CultureInfo.InvariantCulture);
                 if (text.Length < numStr.Length)
                 {
                   int add = numStr.Length - text.Length;
@@ -98,7 +101,7 @@
           string numStr = range.Split('-')[0];
 
           double num;
-          if (double.TryParse(start, out num))
+          if (double.TryParse(start, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
           {
             string text = datas[1];
             if (text.Length < numStr.Length)

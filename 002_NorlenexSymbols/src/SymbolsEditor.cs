@@ -19,8 +19,9 @@ namespace Norlenex.Symbols
     public class SymbolsEditor : RichTextBox
     {
         /// <summary>
-        /// Every editor created is added here. SerialNumberExistedInOtherRow scans this list so
-        /// that only one row across all editors holds the serial number.
+        /// Every editor is listed here from its creation and while it is loaded; unloading removes
+        /// it. SerialNumberExistedInOtherRow scans this list so that only one row across all
+        /// editors holds the serial number.
         /// </summary>
         private static List<SymbolsEditor> _editors = new List<SymbolsEditor>();
         public static readonly DependencyProperty IsSelectedProperty =
@@ -153,6 +154,25 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
             PreviewMouseUp += SymbolsEditor_PreviewMouseUp;
             _editors.Add(this);
             GotFocus += SymbolsEditor_GotFocus;
+            Loaded += SymbolsEditor_Loaded;
+            Unloaded += SymbolsEditor_Unloaded;
+        }
+
+        void SymbolsEditor_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (!_editors.Contains(this))
+            {
+                _editors.Add(this);
+            }
+        }
+
+        /// <summary>
+        /// A closed row or window leaves the list, so it can be collected and its serial number
+        /// no longer blocks the other rows.
+        /// </summary>
+        void SymbolsEditor_Unloaded(object sender, RoutedEventArgs e)
+        {
+            _editors.Remove(this);
         }
 
         void SymbolsEditor_GotFocus(object sender, RoutedEventArgs e)
@@ -289,7 +309,8 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 FontScale = VirtualFontScale,
                 FontSize = VirtualFontSize,
                 FontFamily = FontFamily,
-                TextDirection = VirtualTextDirection
+                TextDirection = VirtualTextDirection,
+                UseSmallFontSize = UseSmallFontSize
             };
             viewer.RefreshLayout();
             var desireHeight = viewer.GetDesireSize().Width;
@@ -795,14 +816,15 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 Document.Blocks.Clear();
                 Paragraph memoParagraph = new Paragraph();
                 Document.Blocks.Add(memoParagraph);
+                // Reset before the rebuild, null Text included. Inserting a serial-number symbol
+                // sets the flag again.
+                HasSerialNumber = false;
                 if (text == null)
                 {
                     return;
                 }
                 TextPointer textPointer = Document.ContentEnd;
                 List<Symbol> symbolAdded = new List<Symbol>();
-                // Reset before the rebuild. Inserting a serial-number symbol sets the flag again.
-                HasSerialNumber = false;
                 foreach (var symbol in symbols)
                 {
                     var newTextPointer = InsertSymbol(symbolAdded, symbol, textPointer);

@@ -9,6 +9,7 @@ using Norlenex.Symbols.ViewModels;
 using System.Drawing;
 using Norlenex.BarCodes;
 using System.IO;
+using System.Globalization;
 
 namespace Norlenex.Symbols
 {
@@ -16,8 +17,8 @@ namespace Norlenex.Symbols
     {
         static SymbolsManager()
         {
-            // Only types listed here are numbered picker sets. IsValidImageSymbol looks up every
-            // type except Image and BarCode here, so those types must have an entry.
+            // Only types listed here are numbered picker sets. IsValidImageSymbol refuses an index
+            // of any other type but Image and BarCode.
             _maxIndex = new Dictionary<SymbolType, int>();
             _maxIndex[SymbolType.ElectricitySymbol] = 64;
             _maxIndex[SymbolType.ElectricalSymbol] = 40;
@@ -53,8 +54,9 @@ namespace Norlenex.Symbols
             {
                 int minIndex = 1;
                 int maxIndex = _maxIndex[symbolType];
-                // Lists indices 1 to the map value minus one, e.g. Units (32) gives 01 to 31.
-                for (int i = minIndex; i < maxIndex; i++)
+                // Lists indices 1 to the map value, as IsValidImageSymbol accepts them, e.g. Units
+                // (32) gives 01 to 32.
+                for (int i = minIndex; i <= maxIndex; i++)
                 {
                     string index = "";
                     // Data becomes the bitmap file name in GetImageSource, so this padding must
@@ -133,14 +135,15 @@ namespace Norlenex.Symbols
             }
             int index = 0;
             // Accepts 1 through the map value inclusive, e.g. "05" parses to 5, and Units accepts
-            // 1 to 32.
+            // 1 to 32. A type with no numbered set, such as Common or Emoji, accepts no index.
             if (int.TryParse(arg, out index))
             {
                 if (index <= 0)
                 {
                     return false;
                 }
-                return index <= _maxIndex[symbolType];
+                int maxIndex;
+                return _maxIndex.TryGetValue(symbolType, out maxIndex) && index <= maxIndex;
             }
             return false;
         }
@@ -163,10 +166,12 @@ namespace Norlenex.Symbols
                 {
                     //读取原始图片
                     var filePath = GetCustomImageFilePath(symbol);
-                    var original = ImageUtil.GetBitmap(filePath);
-                    var resized = ScaleBitmap(original, size);
-                    //保存缩放后的图片
-                    resized.Save(savedPath);
+                    using (var original = ImageUtil.GetBitmap(filePath))
+                    using (var resized = ScaleBitmap(original, size))
+                    {
+                        //保存缩放后的图片
+                        resized.Save(savedPath);
+                    }
                 }
                 return ImageUtil.GetImageSource(savedPath);
             }
@@ -345,10 +350,14 @@ namespace Norlenex.Symbols
         private static BarCode GetBarCode(string[] args)
         {
             // args holds the type name, code system, text position and data pieces, in that order.
+            // A tag that stops after the code system keeps the default position and has no data.
             BarCodeSystem barCodeSystem = BarCodeSystem.EAN_13;
             Enum.TryParse(args[1], out barCodeSystem);
             TextPosition textPosition = TextPosition.Bottom;
-            Enum.TryParse(args[2], out textPosition);
+            if (args.Length > 2)
+            {
+                Enum.TryParse(args[2], out textPosition);
+            }
             BarCode barCode = new BarCode
             {
                 CodeSystem = barCodeSystem,
@@ -511,14 +520,14 @@ namespace Norlenex.Symbols
             {
                 return false;
             }
-            // Up to five characters, parsed as double with the current culture, so "99999", "1.5"
-            // or "-3" pass and "100000" fails.
+            // Up to five characters, parsed as double with the invariant culture, as the
+            // serial-number box checks them, so "99999", "1.5" or "-3" pass and "100000" fails.
             if (text.Length > 5)
             {
                 return false;
             }
             double number = 0;
-            return double.TryParse(text, out number);
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
         }
     }
 }

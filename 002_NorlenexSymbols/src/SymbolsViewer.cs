@@ -43,6 +43,8 @@
         // the height when the font changes.
         DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(FontSizeProperty, typeof(Control));
         dpd.AddValueChanged(this, OnFontSizeChanged);
+        Loaded += SymbolsViewer_Loaded;
+        Unloaded += SymbolsViewer_Unloaded;
         ClipToBounds = true;
 
         // Follows UseSmallFontSize two parents up, one way only. If the path does not resolve, the
@@ -107,6 +109,24 @@
 
       private void OnFontSizeChanged(object sender, EventArgs args)
       {
+        RefreshLayout();
+      }
+
+      /// <summary>
+      /// The font-size handler is released while the viewer is out of the visual tree, so the
+      /// shared descriptor does not keep it alive, and added again when it is shown, with a
+      /// refresh for any font change made meanwhile.
+      /// </summary>
+      private void SymbolsViewer_Unloaded(object sender, RoutedEventArgs e)
+      {
+        DependencyPropertyDescriptor.FromProperty(FontSizeProperty, typeof(Control)).RemoveValueChanged(this, OnFontSizeChanged);
+      }
+
+      private void SymbolsViewer_Loaded(object sender, RoutedEventArgs e)
+      {
+        DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(FontSizeProperty, typeof(Control));
+        dpd.RemoveValueChanged(this, OnFontSizeChanged);
+        dpd.AddValueChanged(this, OnFontSizeChanged);
         RefreshLayout();
       }
 

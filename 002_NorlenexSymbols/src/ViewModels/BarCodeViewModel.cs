@@ -38,9 +38,11 @@ namespace Norlenex.Symbols.ViewModels
                 if (Model.Data != value)
                 {
                     Model.Data = value;
-                    // IsValid depends on the text, so it is raised together with Text.
+                    // IsValid and Geometry depend on the text, so they are raised together with
+                    // Text.
                     OnPropertyChanged(() => Text);
                     OnPropertyChanged(() => IsValid);
+                    OnPropertyChanged(() => Geometry);
                 }
             }
         }
@@ -92,6 +94,7 @@ namespace Norlenex.Symbols.ViewModels
                     _encoder = GetEncoder(CodeSystem);
                     OnPropertyChanged(() => CodeSystem);
                     OnPropertyChanged(() => IsValid);
+                    OnPropertyChanged(() => Geometry);
                 }
             }
         }

@@ -48,6 +48,8 @@ namespace Norlenex.Symbols.ViewModels
                 }
                 line = sr.ReadLine();
             }
+            // Closing the reader also closes the resource stream.
+            sr.Dispose();
             return emojis;
         }
     }
