@@ -202,7 +202,7 @@ namespace WPF.Controls
         {
             // Always Display mode, whatever the attached formatting mode or the first-character
             // rule in GetFormattedText.
-            FormattedText formattedText = new FormattedText(
+            return new FormattedText(
               text,
               System.Globalization.CultureInfo.CurrentCulture,
               FlowDirection.LeftToRight,
@@ -211,8 +211,6 @@ namespace WPF.Controls
               Foreground,
               null,
               TextFormattingMode.Display);
-
-            return formattedText;
         }
 
         protected FormattedText GetFormattedText(string text, Typeface typeface, TextFormattingMode textFormattingMode)
@@ -222,7 +220,7 @@ namespace WPF.Controls
             if (text != null && text.Length > 0 && text[0] < 256) //如果第一个字符是英文则呈像不模糊
                 textFormattingMode = TextFormattingMode.Ideal;
 
-            FormattedText formattedText = new FormattedText(
+            return new FormattedText(
                 text,
                 System.Globalization.CultureInfo.CurrentCulture,
                 FlowDirection.LeftToRight,
@@ -231,8 +229,6 @@ namespace WPF.Controls
                 Foreground,
                 null,
                 textFormattingMode);
-
-            return formattedText;
         }
 
         protected override void OnRender(DrawingContext drawingContext)

@@ -12,8 +12,7 @@ namespace WPF.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double val = (double)value;
-            return new Thickness(val);
+            return new Thickness((double)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -13,7 +13,7 @@ namespace WPF.Windows
         /// One cached box per key; a box that is only hidden stays cached, and a closed one is
         /// removed, so that the next call with its key opens a new box.
         /// </summary>
-        private static Dictionary<string, CustomMessageBox> _singleMessageBoxCahced = new Dictionary<string, CustomMessageBox>();
+        private static Dictionary<string, CustomMessageBox> _singleMessageBoxCache = new Dictionary<string, CustomMessageBox>();
         /// <summary>
         /// The XAML picks the button row by this value through DataTriggers; the default OK shows a
         /// single OK button.
@@ -87,9 +87,9 @@ namespace WPF.Windows
         /// </summary>
         public static void ShowSingleMessageBox(string key, string msg)
         {
-            if (_singleMessageBoxCahced.ContainsKey(key))
+            if (_singleMessageBoxCache.ContainsKey(key))
             {
-                CustomMessageBox cmsgbox = _singleMessageBoxCahced[key];
+                CustomMessageBox cmsgbox = _singleMessageBoxCache[key];
                 cmsgbox.UpdateMessage(msg, Utils.ResourceUtil.GetString("MessageBox.Caption"));
                 cmsgbox.Show();
                 return;
@@ -97,8 +97,8 @@ namespace WPF.Windows
 
             var messagebox = new CustomMessageBox(msg, Utils.ResourceUtil.GetString("MessageBox.Caption"), MessageBoxButton.OK);
             messagebox.IsSingle = true;
-            _singleMessageBoxCahced[key] = messagebox;
-            messagebox.Closed += (sender, e) => _singleMessageBoxCahced.Remove(key);
+            _singleMessageBoxCache[key] = messagebox;
+            messagebox.Closed += (sender, e) => _singleMessageBoxCache.Remove(key);
             messagebox.Show();
         }
 
