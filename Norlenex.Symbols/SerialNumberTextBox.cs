@@ -52,11 +52,11 @@ namespace Norlenex.Symbols
 
         private static void OnFormatChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
-            SerialNumberTextBox sndsc = sender as SerialNumberTextBox;
+            SerialNumberTextBox textBox = sender as SerialNumberTextBox;
             // The length of the part after the dash sets MaxLength; for example "0.00-99.00" gives
             // 5. A format without a dash would throw here.
-            string s2 = sndsc.Format.Split('-')[1];
-            sndsc.MaxLength = s2.Length;
+            string upperBound = textBox.Format.Split('-')[1];
+            textBox.MaxLength = upperBound.Length;
         }
 
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)
@@ -101,11 +101,11 @@ namespace Norlenex.Symbols
             }
             else if (Format == "0.0-99.0")
             {
-                return IsValidDobuleChar(text, 1);
+                return IsValidDoubleChar(text, 1);
             }
             else if (Format == "0.00-99.00")
             {
-                return IsValidDobuleChar(text, 2);
+                return IsValidDoubleChar(text, 2);
             }
             else
             {
@@ -121,7 +121,7 @@ namespace Norlenex.Symbols
         /// after it; the value must be at least 0 and below 100. For example "12." passes, and
         /// "12.345" fails when two decimals are allowed.
         /// </summary>
-        private bool IsValidDobuleChar(string text, int decimalPartCount = 2)
+        private bool IsValidDoubleChar(string text, int decimalPartCount = 2)
         {
             if (string.IsNullOrWhiteSpace(text))
                 return false;
@@ -137,9 +137,9 @@ namespace Norlenex.Symbols
             if (text.StartsWith(".") || text.Count(c => c == '.') > 1)
                 return false;
 
-            string s2 = text;
-            if (s2.EndsWith("."))
-                s2 += "0";
+            string numberText = text;
+            if (numberText.EndsWith("."))
+                numberText += "0";
 
             if(text.Contains("."))
             {
@@ -152,7 +152,7 @@ namespace Norlenex.Symbols
             double num = 0;
             // The invariant culture is used so the dot is always read as the decimal separator,
             // whatever the system locale.
-            if (double.TryParse(s2, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
+            if (double.TryParse(numberText, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
             {
                 if (num >= 0 && num < 100)
                     return true;

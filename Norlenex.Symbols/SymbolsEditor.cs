@@ -149,7 +149,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
             // This hooks up our text conversion handlers and keyboard handler.
             PreviewTextInput += SymbolsEditor_PreviewTextInput;
             PreviewKeyDown += SymbolsEditor_PreviewKeyDown;
-            DataContextChanged += SymbolsTool_DataContextChanged;
+            DataContextChanged += SymbolsEditor_DataContextChanged;
             KeyUp += SymbolsEditor_KeyUp;
             PreviewMouseUp += SymbolsEditor_PreviewMouseUp;
             _editors.Add(this);
@@ -326,15 +326,15 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
 
         private static void OnTextChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
-            SymbolsEditor tool = sender as SymbolsEditor;
-            tool.Render();
+            SymbolsEditor editor = sender as SymbolsEditor;
+            editor.Render();
         }
 
         /// <summary>
         /// Moves the insert-symbol subscription from the old view model to the new one. It then
         /// rechecks the current text against the new context's limit after 10 ms.
         /// </summary>
-        private void SymbolsTool_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void SymbolsEditor_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var oldSymbolVM = e.OldValue as ISymbolEditorVM;
             if (oldSymbolVM != null)
@@ -461,15 +461,15 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 // Sub- and superscripts are drawn as 24 px images in a 20 px high border two
                 // pixels wider than the image.
                 var size = 24;
-                var s = SymbolsManager.GetImageSource(symbol, size);
+                var source = SymbolsManager.GetImageSource(symbol, size);
                 Image image = new Image()
                 {
-                    Source = s,
+                    Source = source,
                     Stretch = Stretch.None
                 };
                 Border border = new Border()
                 {
-                    Width = s.PixelWidth + 2,
+                    Width = source.PixelWidth + 2,
                     Height = 20,
 
                 };
@@ -562,13 +562,13 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
         {
             Utils.UIAction.DelayRun(() =>
             {
-                var actaulText = GetActualText();
-                if (actaulText == oldText)
+                var actualText = GetActualText();
+                if (actualText == oldText)
                 {
                     return;
                 }
                 _isUpdating = true;
-                Text = actaulText;
+                Text = actualText;
                 HasSerialNumber = GetSymbols(Text).Exists(s => s.SymbolType == SymbolType.SerialNumber);
                 _isUpdating = false;
             }, 1);
@@ -589,8 +589,8 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 if (block is Paragraph)
                 {
                     var paragraph = block as Paragraph;
-                    var inlins = paragraph.Inlines.ToList();
-                    foreach (var inline in inlins)
+                    var inlines = paragraph.Inlines.ToList();
+                    foreach (var inline in inlines)
                     {
                         if (inline is InlineUIContainer)
                         {
@@ -710,8 +710,8 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
 
         protected static void OnVisualChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
-            SymbolsEditor tool = sender as SymbolsEditor;
-            tool.Render();
+            SymbolsEditor editor = sender as SymbolsEditor;
+            editor.Render();
         }
 
         /// <summary>

@@ -462,13 +462,13 @@ namespace Norlenex.Symbols
                         // "a=f" or "A=Z"; "a=Z" fails here and also fails the numeric check.
                         if (pairs[0].Length == 1 && pairs[1].Length == 1)
                         {
-                            char start1 = pairs[0][0];
-                            char end1 = pairs[1][0];
-                            if (start1 >= 'a' && start1 <= 'z' && end1 >= 'a' && end1 <= 'z')
+                            char startChar = pairs[0][0];
+                            char endChar = pairs[1][0];
+                            if (startChar >= 'a' && startChar <= 'z' && endChar >= 'a' && endChar <= 'z')
                             {
                                 isSerialNumber = true;
                             }
-                            else if (start1 >= 'A' && start1 <= 'Z' && end1 >= 'A' && end1 <= 'Z')
+                            else if (startChar >= 'A' && startChar <= 'Z' && endChar >= 'A' && endChar <= 'Z')
                             {
                                 isSerialNumber = true;
                             }

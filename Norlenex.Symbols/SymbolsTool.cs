@@ -65,10 +65,10 @@ namespace Norlenex.Symbols
             // Only a double click inserts; a single click is left to the ListBox for selection.
             if (e.ClickCount == 2)
             {
-                FrameworkElement image = sender as FrameworkElement;
+                FrameworkElement border = sender as FrameworkElement;
                 // sender is the template's Border, whose DataContext is the item's
                 // SymbolViewModel.
-                SymbolViewModel symbolVM = image.DataContext as SymbolViewModel;
+                SymbolViewModel symbolVM = border.DataContext as SymbolViewModel;
                 InsertSymbol(symbolVM);
             }
         }

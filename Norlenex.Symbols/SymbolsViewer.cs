@@ -513,23 +513,23 @@
         {
           return new List<SymbolPositionInfo>();
         }
-        double splitedWidth = last.Position.X + last.Width;
+        double naturalWidth = last.Position.X + last.Width;
 
         int count = positions.Count;
         if (count <= 1)
         {
           // A single symbol is centred by shifting the start, not by spacing.
-          double space = (width - splitedWidth) / 2;
-          return GetSymbolPositions(typeface, 0, space);
+          double offset = (width - naturalWidth) / 2;
+          return GetSymbolPositions(typeface, 0, offset);
         }
-        double space1 = (width - splitedWidth) / (count - 1);
+        double spacing = (width - naturalWidth) / (count - 1);
         // Spacing is at least 1, even when the text is wider than Width, so symbols never touch.
-        if (space1 < 1)
+        if (spacing < 1)
         {
-          space1 = 1;
+          spacing = 1;
         }
 
-        return GetSymbolPositions(typeface, space1);
+        return GetSymbolPositions(typeface, spacing);
       }
 
       /// <summary>
@@ -616,17 +616,17 @@
                 break;
               case SymbolType.Superscript:
               case SymbolType.Subscript:
-                var image5 = SymbolsManager.GetImageSource(symbol, imageSize);
+                var scriptImage = SymbolsManager.GetImageSource(symbol, imageSize);
 
                 if (isVertical)
                 {
-                  position.Height = image5.PixelWidth * fontScale;
-                  position.Width = image5.PixelHeight;
+                  position.Height = scriptImage.PixelWidth * fontScale;
+                  position.Width = scriptImage.PixelHeight;
                 }
                 else
                 {
-                  position.Width = image5.PixelWidth * fontScale;
-                  position.Height = image5.PixelHeight;
+                  position.Width = scriptImage.PixelWidth * fontScale;
+                  position.Height = scriptImage.PixelHeight;
                 }
                 // Super- and subscripts take no character spacing. Instead they get a margin of
                 // 30% of their width before them, and also after them when vertical. E.g. a width
@@ -640,7 +640,7 @@
                 }
                 break;
               case SymbolType.Image:
-                BitmapImage image1 = SymbolsManager.GetImageSource(symbol, imageSize);
+                BitmapImage image = SymbolsManager.GetImageSource(symbol, imageSize);
                 if (!first)
                 {
                   currentLength += space.Value;
@@ -648,13 +648,13 @@
 
                 if (isVertical)
                 {
-                  position.Height = image1.PixelWidth * fontScale;
-                  position.Width = image1.PixelHeight;
+                  position.Height = image.PixelWidth * fontScale;
+                  position.Width = image.PixelHeight;
                 }
                 else
                 {
-                  position.Width = image1.PixelWidth * fontScale;
-                  position.Height = image1.PixelHeight;
+                  position.Width = image.PixelWidth * fontScale;
+                  position.Height = image.PixelHeight;
                 }
                 position.Position = new Point(currentLength, 0);
                 currentLength += position.Width;

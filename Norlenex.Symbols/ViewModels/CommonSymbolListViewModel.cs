@@ -54,11 +54,11 @@ namespace Norlenex.Symbols.ViewModels
             if(File.Exists(filePath))
             {
                 string jsonStr = File.ReadAllText(filePath, Encoding.UTF8);
-                var InitialSymbols = JsonUtil.Deserialize<List<Symbol>>(jsonStr);
+                var initialSymbols = JsonUtil.Deserialize<List<Symbol>>(jsonStr);
                 // A file that deserializes to null leaves the list empty.
-                if (InitialSymbols == null)
+                if (initialSymbols == null)
                     return;
-                foreach(var s in InitialSymbols)
+                foreach(var s in initialSymbols)
                 {
                     Symbols.Add(s);
                 }

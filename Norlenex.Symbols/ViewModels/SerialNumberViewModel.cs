@@ -12,10 +12,10 @@ namespace Norlenex.Symbols.ViewModels
         /// </summary>
         public SerialNumberViewModel(Symbol serialNumber)
         {
-            var temp = serialNumber.Data.Split('=');
-            Format = temp.Length >= 3 ? temp[2] : "0-999";
-            Start = temp[0];
-            End = temp[1];
+            var parts = serialNumber.Data.Split('=');
+            Format = parts.Length >= 3 ? parts[2] : "0-999";
+            Start = parts[0];
+            End = parts[1];
         }
 
 
@@ -97,8 +97,8 @@ namespace Norlenex.Symbols.ViewModels
                 {
                     if (_start.Length < 3)
                     {
-                        var initalLength = _start.Length;
-                        for (int i = initalLength; i < 3; i++)
+                        var initialLength = _start.Length;
+                        for (int i = initialLength; i < 3; i++)
                         {
                             _start = "0" + _start;
                         }
@@ -106,10 +106,10 @@ namespace Norlenex.Symbols.ViewModels
                 }
                 else if (_format == "0-999")
                 {
-                    int temp = 0;
-                    if (int.TryParse(_start, out temp))
+                    int number = 0;
+                    if (int.TryParse(_start, out number))
                     {
-                        return temp.ToString();
+                        return number.ToString();
                     }
                 }
                 return _start;
@@ -132,8 +132,8 @@ namespace Norlenex.Symbols.ViewModels
                 {
                     if (_end.Length < 3)
                     {
-                        var initalLength = _end.Length;
-                        for (int i = initalLength; i < 3; i++)
+                        var initialLength = _end.Length;
+                        for (int i = initialLength; i < 3; i++)
                         {
                             _end = "0" + _end;
                         }
@@ -141,10 +141,10 @@ namespace Norlenex.Symbols.ViewModels
                 }
                 else if (_format == "0-999")
                 {
-                    int temp = 0;
-                    if (int.TryParse(_end, out temp))
+                    int number = 0;
+                    if (int.TryParse(_end, out number))
                     {
-                        return temp.ToString();
+                        return number.ToString();
                     }
                 }
                 return _end;
