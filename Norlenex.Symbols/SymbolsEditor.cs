@@ -34,7 +34,7 @@ namespace Norlenex.Symbols
         /// </summary>
         public static readonly DependencyProperty TextProperty =
      DependencyProperty.Register("Text", typeof(string), typeof(SymbolsEditor),
-     new FrameworkPropertyMetadata((string)null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, OnTextChanged, null, true, System.Windows.Data.UpdateSourceTrigger.PropertyChanged));
+     new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, OnTextChanged, null, true, System.Windows.Data.UpdateSourceTrigger.PropertyChanged));
 
         public static readonly DependencyProperty MaxContentLengthProperty =
 DependencyProperty.Register("MaxContentLength", typeof(double?), typeof(SymbolsEditor),
@@ -279,8 +279,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 UseSmallFontSize = UseSmallFontSize
             };
             viewer.RefreshLayout();
-            var desireHeight = viewer.GetDesireSize().Width;
-            return desireHeight;
+            return viewer.GetDesireSize().Width;
 
         }
 
@@ -313,8 +312,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 UseSmallFontSize = UseSmallFontSize
             };
             viewer.RefreshLayout();
-            var desireHeight = viewer.GetDesireSize().Width;
-            return desireHeight;
+            return viewer.GetDesireSize().Width;
         }
 
         private static void OnIsSelectedChanged(object sender, DependencyPropertyChangedEventArgs args)
@@ -445,7 +443,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 HasSerialNumber = true;
                 var textBlock = new TextBlock()
                 {
-                    Text = $"SN",
+                    Text = "SN",
                 };
                 textBlock.TextDecorations.Add(TextDecorations.Underline);
                 var inline = new InlineUIContainer(textBlock, textPointer);
@@ -812,7 +810,7 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
             try
             {
                 var text = Text;
-                var symbols = GetSymbols(text); ;
+                var symbols = GetSymbols(text);
                 Document.Blocks.Clear();
                 Paragraph memoParagraph = new Paragraph();
                 Document.Blocks.Add(memoParagraph);

@@ -153,7 +153,7 @@ namespace Norlenex.Symbols
             // Serial-number ranges share one icon at every size.
             if (symbol.SymbolType == SymbolType.SerialNumber)
             {
-                Uri uri = new Uri(string.Format("pack://application:,,,/Norlenex.Symbols;component/Themes/Images/Symbols/SerialNumber.png"), UriKind.RelativeOrAbsolute);
+                Uri uri = new Uri("pack://application:,,,/Norlenex.Symbols;component/Themes/Images/Symbols/SerialNumber.png", UriKind.RelativeOrAbsolute);
                 return new BitmapImage(uri);
             }
             if (symbol.SymbolType == SymbolType.Image)
@@ -230,12 +230,11 @@ namespace Norlenex.Symbols
         private static Bitmap ScaleBitmap(Bitmap bitmap, int size)
         {
             //根据高度比例缩放图像
-            double scale = (double)size / (double)bitmap.Height;
+            double scale = (double)size / bitmap.Height;
             // Height becomes size and width keeps the aspect ratio, e.g. 200x100 at size 32: scale
             // 0.32, width 64.
             int width = (int)Math.Round(bitmap.Width * scale);
-            var resized = ImageUtil.Resize(bitmap, width, size);
-            return resized;
+            return ImageUtil.Resize(bitmap, width, size);
         }
 
         public static string GetCustomImageFilePath(Symbol symbol, int size)
@@ -267,7 +266,7 @@ namespace Norlenex.Symbols
         /// </summary>
         public static List<Symbol> GetSymbols(string text)
         {
-            List<Symbol> symbols = new List<Symbol>(); ;
+            List<Symbol> symbols = new List<Symbol>();
             if (text == null)
             {
                 return symbols;

@@ -84,12 +84,11 @@ namespace Norlenex.Symbols
                 // into the latest-used list.
                 if (symbol.SymbolType == SymbolType.Emoji)
                 {
-                    var tempSymbol = new Symbol
+                    symbol = new Symbol
                     {
                         SymbolType = SymbolType.Text,
                         Data = symbol.Data
                     };
-                    symbol = tempSymbol;
                 }
                 InsertCommand.Execute(symbol);
                 CommonSymbolListViewModel.Instance.AddLatestSymbol(symbol);

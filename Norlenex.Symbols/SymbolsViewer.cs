@@ -272,8 +272,7 @@
         {
           fontSize *= 0.8;
         }
-        FormattedText formattedText = new FormattedText(text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSize, Foreground, null, textFormattingMode);
-        return formattedText;
+        return new FormattedText(text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSize, Foreground, null, textFormattingMode);
       }
 
       protected virtual void Render(DrawingContext drawingContext, SymbolPositionInfo symbolPosition, int imageSize, Point relativePoint, Typeface typeface, double fontScale, bool isVertical)
@@ -559,9 +558,6 @@
         {
           symbols = SymbolsManager.GetSymbols(Text);
         }
-
-        FormattedText a = new FormattedText("A", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, GetActualFontSize(), this.Foreground);
-        double h = a.Height;
 
         bool isVertical = this.TextDirection == TextDirection.Vertical;
         double fontScale = FontScale;

@@ -242,9 +242,7 @@ namespace Norlenex.Symbols.ViewModels
                 try
                 {
                     bool[] matrix = BarCodeEncoder.Encode();
-                    PathGeometry group = new BitMatrixToPathGeometryConverter().ToPathGeometry(matrix, BarCodeEncoder.GetLength());
-
-                    return group;
+                    return new BitMatrixToPathGeometryConverter().ToPathGeometry(matrix, BarCodeEncoder.GetLength());
                 }
                 catch (Exception)
                 {

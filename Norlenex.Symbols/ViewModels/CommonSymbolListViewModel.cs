@@ -22,7 +22,7 @@ namespace Norlenex.Symbols.ViewModels
 
         static CommonSymbolListViewModel()
         {
-            SymbolsFileName = $"CommonSymbols.json";
+            SymbolsFileName = "CommonSymbols.json";
             // The instance is created in the static constructor, so the saved list is loaded on
             // first use of the class.
             Instance = new CommonSymbolListViewModel();
@@ -103,8 +103,7 @@ namespace Norlenex.Symbols.ViewModels
         {
             // The path contains the process name, so each program using this library keeps its own
             // list.
-            string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Norlenex", Process.GetCurrentProcess().ProcessName, "Data", SymbolsFileName);
-            return filePath;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Norlenex", Process.GetCurrentProcess().ProcessName, "Data", SymbolsFileName);
         }
     }
 }

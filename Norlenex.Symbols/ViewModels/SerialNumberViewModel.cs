@@ -55,7 +55,6 @@ namespace Norlenex.Symbols.ViewModels
                 {
                     _format = value;
                     OnPropertyChanged(() => Format);
-                    var strs = _format.Split('-');
                     _start = "";
                     _end = "";
                     OnPropertyChanged(() => Start);
