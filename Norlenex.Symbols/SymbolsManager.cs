@@ -179,25 +179,23 @@ namespace Norlenex.Symbols
             {
                 // BarCode symbols must be BarCode instances, as GetBarCode creates them.
                 var barCode = symbol as BarCode;
-                
-                    var barCodeVM = new BarCodeViewModel(barCode);
-                    var barCodeView = new BarCodeView(barCodeVM);
-                    barCodeView.FontSize = GetBarCodeFontSize(size);
-                    // From 64 up the view is 90% of size, e.g. 64 gives 57.6; below that it takes
-                    // the full size.
-                    if (size >= 64)
-                    {
-                        barCodeView.Height = size * 0.9;
-                    }
-                    else
-                    {
-                        barCodeView.Height = size;
-                    }
-                    // Width comes from the barcode's own length, not from size.
-                    barCodeView.Width = barCodeVM.GetLength();
-                    var source = Utils.ImageUtil.GetBitmapImage(barCodeView);
-                    return source;
+                var barCodeVM = new BarCodeViewModel(barCode);
+                var barCodeView = new BarCodeView(barCodeVM);
+                barCodeView.FontSize = GetBarCodeFontSize(size);
+                // From 64 up the view is 90% of size, e.g. 64 gives 57.6; below that it takes
+                // the full size.
+                if (size >= 64)
+                {
+                    barCodeView.Height = size * 0.9;
                 }
+                else
+                {
+                    barCodeView.Height = size;
+                }
+                // Width comes from the barcode's own length, not from size.
+                barCodeView.Width = barCodeVM.GetLength();
+                return Utils.ImageUtil.GetBitmapImage(barCodeView);
+            }
             else
             {
                 // Resource path is Symbols/{size}/{numeric type}/{Data}.bmp, so each requested
