@@ -812,8 +812,8 @@ DependencyProperty.Register("VirtualCharspacing", typeof(double),
                 var text = Text;
                 var symbols = GetSymbols(text);
                 Document.Blocks.Clear();
-                Paragraph memoParagraph = new Paragraph();
-                Document.Blocks.Add(memoParagraph);
+                Paragraph paragraph = new Paragraph();
+                Document.Blocks.Add(paragraph);
                 // Reset before the rebuild, null Text included. Inserting a serial-number symbol
                 // sets the flag again.
                 HasSerialNumber = false;

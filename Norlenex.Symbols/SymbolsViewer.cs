@@ -384,7 +384,7 @@
 
           double height = this.Height;
 
-          var imageSize = 1;
+          var emptyWidth = 1;
 
           var typeface = new Typeface(this.FontFamily, this.FontStyle, this.FontWeight, this.FontStretch);
 
@@ -399,7 +399,7 @@
             var symbols = GetSymbolPositions(typeface);
             if (symbols.Count == 0)
             {
-              width = imageSize;
+              width = emptyWidth;
             }
             else
             {
@@ -418,7 +418,7 @@
           }
           else
           {
-            width = imageSize;
+            width = emptyWidth;
           }
 
           if (double.IsNaN(this.Width))
@@ -437,8 +437,8 @@
           double width = this.Width;
           double height = this.Height;
 
-          var imageSize = 1;
-          var fontSize = 1;
+          var emptyWidth = 1;
+          var emptyHeight = 1;
 
           var typeface = new Typeface(this.FontFamily, this.FontStyle, this.FontWeight, this.FontStretch);
 
@@ -447,8 +447,8 @@
             var symbols = GetSymbolPositions(typeface);
             if (symbols.Count == 0)
             {
-              width = imageSize;
-              height = fontSize;
+              width = emptyWidth;
+              height = emptyHeight;
             }
             else
             {
@@ -459,8 +459,8 @@
           }
           else
           {
-            width = imageSize;
-            height = fontSize;
+            width = emptyWidth;
+            height = emptyHeight;
           }
 
           if (double.IsNaN(this.Width))

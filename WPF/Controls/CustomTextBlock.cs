@@ -323,13 +323,13 @@ namespace WPF.Controls
                                     bool containsLine = false;
                                     if (this.TextDecorations != null)
                                     {
-                                        foreach (TextDecoration dep in this.TextDecorations)
+                                        foreach (TextDecoration decoration in this.TextDecorations)
                                         {
-                                            if (dep.Location == TextDecorationLocation.Strikethrough)
+                                            if (decoration.Location == TextDecorationLocation.Strikethrough)
                                             {
                                                 containsLine = true;
                                             }
-                                            else if (dep.Location == TextDecorationLocation.Underline)
+                                            else if (decoration.Location == TextDecorationLocation.Underline)
                                             {
                                                 containsUnderline = true;
                                             }
@@ -522,13 +522,13 @@ namespace WPF.Controls
 
             if (this.TextDecorations != null) //先处理下划线的数据
             {
-                foreach (TextDecoration dep in this.TextDecorations)
+                foreach (TextDecoration decoration in this.TextDecorations)
                 {
-                    if (dep.Location == TextDecorationLocation.Strikethrough)
+                    if (decoration.Location == TextDecorationLocation.Strikethrough)
                     {
                         containsLine = true;
                     }
-                    else if (dep.Location == TextDecorationLocation.Underline)
+                    else if (decoration.Location == TextDecorationLocation.Underline)
                     {
                         containsUnderline = true;
                     }

@@ -215,10 +215,10 @@ namespace WPF.Controls
                 double oldScale = this.Scale;
                 double oldWidth = this.Width;
                 double oldHeight = this.Height;
-                // p is relative to the box and p2 to its parent; both are taken before the size
-                // changes.
-                Point p = e.GetPosition(this);//鼠标在VIEWBOX的控件坐标
-                Point p2 = e.GetPosition(this.Parent as IInputElement);
+                // boxPoint is relative to the box and parentPoint to its parent; both are taken
+                // before the size changes.
+                Point boxPoint = e.GetPosition(this);//鼠标在VIEWBOX的控件坐标
+                Point parentPoint = e.GetPosition(this.Parent as IInputElement);
                 // Finds the step at or just below the current Scale; a Scale below every step
                 // leaves index -1, and one above every step leaves the last index.
                 int index = 0;
@@ -271,17 +271,17 @@ namespace WPF.Controls
                 {
                     Rect rect = new Rect(0, 0, oldWidth, oldHeight);
                     // Keeps the point under the cursor fixed: e.g. cursor at 25% of a 400-wide
-                    // box, new width 800, point lands at 200, so Left = p2.X - 200.
-                    if (rect.Contains(p))
+                    // box, new width 800, point lands at 200, so Left = parentPoint.X - 200.
+                    if (rect.Contains(boxPoint))
                     {
-                        double rateX = p.X / oldWidth;
-                        double rateY = p.Y / oldHeight;
+                        double rateX = boxPoint.X / oldWidth;
+                        double rateY = boxPoint.Y / oldHeight;
 
                         double posX = this.Width * rateX;
                         double posY = this.Height * rateY;
 
-                        double left = p2.X - posX;
-                        double top = p2.Y - posY;
+                        double left = parentPoint.X - posX;
+                        double top = parentPoint.Y - posY;
 
                         Canvas.SetLeft(this, left);
                         Canvas.SetTop(this, top);
